@@ -72,9 +72,16 @@ namespace RenbeVan.Tests
                 play.Press(Keys.Z);
                 Assert.True(play.Game.isStarted);
 
+                Animation running = Play.Field<Animation[]>(play.Guy, "animation")[1];
+                HashSet<int> runFrames = new HashSet<int>();
                 play.Hold(Keys.Right);
-                play.Tick(30);
+                for (int frame = 0; frame < 30; frame++)
+                {
+                    play.Tick();
+                    runFrames.Add(running.ImageIndex);
+                }
                 play.Release(Keys.Right);
+                Assert.True(runFrames.Count > 3);
                 Assert.Equal(191, play.Camera.Position.X);
                 Assert.True(play.Guy.Position.X > play.Camera.Position.X);
 
