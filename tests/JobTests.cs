@@ -14,8 +14,6 @@ namespace RenbeVan.Tests
     /// </summary>
     public class JobTests
     {
-        static HazardBall Ball(Vector2 position) => new HazardBall(position, 9, Vector2.Zero, 0.5f);
-
         [Fact]
         public void StartOpensTheTitleOverALiveSceneWithTheMusicLooping()
         {
@@ -111,14 +109,14 @@ namespace RenbeVan.Tests
                 int countDown = play.Guy.CountDown;
                 List<ChainString> labels = Play.Field<List<ChainString>>(play.Guy, "chainStrings");
 
-                play.Level.Hazards.Add(Ball(play.Guy.Position + new Vector2(0, 2)));
+                Play.BallUnder(play.Level, play.Guy, 2);
                 play.Tick();
                 Assert.Equal(1, play.Guy.Chain);
                 Assert.Equal(score + 100 + 1, play.Guy.Score);
                 Assert.Equal(countDown - 1 + 90, play.Guy.CountDown);
                 Assert.Empty(labels);
 
-                play.Level.Hazards.Add(Ball(play.Guy.Position + new Vector2(0, 2)));
+                Play.BallUnder(play.Level, play.Guy, 2);
                 play.Tick();
                 Assert.Equal(2, play.Guy.Chain);
                 Assert.Equal(2, play.Guy.HighestChain);
@@ -173,7 +171,7 @@ namespace RenbeVan.Tests
                 play.Press(Keys.Z);
                 for (int bounce = 0; bounce < 40; bounce++)
                 {
-                    play.Level.Hazards.Add(Ball(play.Guy.Position + new Vector2(0, 2)));
+                    Play.BallUnder(play.Level, play.Guy, 2);
                     play.Tick();
                 }
                 Assert.True(play.Guy.HasWon);
@@ -228,7 +226,7 @@ namespace RenbeVan.Tests
             {
                 play.Press(Keys.Z);
                 play.Tick(199);
-                play.Level.Hazards.Add(Ball(play.Guy.Position + new Vector2(0, -8)));
+                Play.BallUnder(play.Level, play.Guy, -8);
                 play.Tick();
                 Assert.True(play.Guy.IsDead);
                 Assert.True(play.Game.isFinished);
@@ -257,7 +255,7 @@ namespace RenbeVan.Tests
             {
                 play.Press(Keys.Z);
                 play.Tick(199);
-                play.Level.Hazards.Add(Ball(play.Guy.Position + new Vector2(0, -8)));
+                Play.BallUnder(play.Level, play.Guy, -8);
                 play.Tick(30);
                 saved = File.ReadAllLines(Play.SaveFile);
             }

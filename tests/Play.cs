@@ -64,6 +64,15 @@ namespace RenbeVan.Tests
         public static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
+        /// <summary>
+        /// A ball under the guy's feet. At 4 below, his feet and not his head meet it on his next
+        /// update, as long as he moves at most 2 units down and less than 5 up.
+        /// </summary>
+        public static void BallUnder(Level level, Guy guy, float below = 4)
+        {
+            level.Hazards.Add(new HazardBall(guy.Position + new Vector2(0, below), 9, Vector2.Zero, 0.5f));
+        }
+
         public void Hold(Keys key) => keys.Add(key);
         public void Release(Keys key) => keys.Remove(key);
 

@@ -14,15 +14,6 @@ namespace RenbeVan.Tests
     /// </summary>
     public class RuleTests
     {
-        /// <summary>
-        /// A ball under the guy's feet. At 4 below, his feet and not his head meet it on his next
-        /// update, as long as he moves at most 2 units down and less than 5 up.
-        /// </summary>
-        static void BallUnder(Level level, Guy guy, float below = 4)
-        {
-            level.Hazards.Add(new HazardBall(guy.Position + new Vector2(0, below), 9, Vector2.Zero, 0.5f));
-        }
-
         [Fact]
         public void TheGuyLandsWhereABlockIsUnderAnyPartOfHimAndElseFallsIntoTheSeaWhereTheSerpentLeaps()
         {
@@ -99,7 +90,7 @@ namespace RenbeVan.Tests
                 // The first frame after a bounce rises by its speed less the gravity of 0.1.
                 float Rise(Guy guy, float below)
                 {
-                    BallUnder(level, guy, below);
+                    Play.BallUnder(level, guy, below);
                     guy.Update(level, camera);
                     Assert.Equal(1, guy.Chain);
                     float y = guy.Position.Y;
@@ -120,7 +111,7 @@ namespace RenbeVan.Tests
                 play.Release(Keys.X);
 
                 Guy headFirst = play.NewGuy(160, 100);
-                BallUnder(level, headFirst, -8);
+                Play.BallUnder(level, headFirst, -8);
                 headFirst.Update(level, camera);
                 Assert.True(headFirst.IsDead);
                 Assert.Equal(0, headFirst.Chain);
@@ -140,9 +131,9 @@ namespace RenbeVan.Tests
                 Level level = play.NewLevel();
                 Camera camera = new Camera(new Vector2(160, 100));
                 Guy guy = play.NewGuy(160, 100);
-                BallUnder(level, guy);
+                Play.BallUnder(level, guy);
                 guy.Update(level, camera);
-                BallUnder(level, guy);
+                Play.BallUnder(level, guy);
                 guy.Update(level, camera);
                 int score = guy.Score;
                 guy.UpdateScore(camera);
@@ -175,13 +166,13 @@ namespace RenbeVan.Tests
                 // Each bounce gives 90 frames, less the one the frame takes.
                 for (int bounce = 0; bounce < 40; bounce++)
                 {
-                    BallUnder(level, guy);
+                    Play.BallUnder(level, guy);
                     guy.Update(level, camera);
                 }
                 Assert.Equal(6000, guy.CountDown);
                 Assert.False(guy.HasWon);
 
-                BallUnder(level, guy);
+                Play.BallUnder(level, guy);
                 guy.Update(level, camera);
                 Assert.True(guy.HasWon);
                 Assert.Equal(6060, guy.CountDown);
