@@ -249,6 +249,7 @@ namespace RenbeVan
                     if (Math.Abs(velocity.X) < deceleration * 2)
                     {
                         velocity.X = 0;
+                        acceleration.X = 0;
                     }
                 }
                 else

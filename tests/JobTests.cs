@@ -83,10 +83,16 @@ namespace RenbeVan.Tests
                 Assert.Equal(191, play.Camera.Position.X);
                 Assert.True(play.Guy.Position.X > play.Camera.Position.X);
 
+                // Once he has slowed to a stop he stands still.
+                play.Tick(30);
+                Vector2 standing = play.Guy.Position;
+                play.Tick();
+                Assert.Equal(standing, play.Guy.Position);
+
                 play.Press(Keys.Z);
                 Assert.True(play.Guy.Position.Y < 156);
 
-                play.Tick(167);
+                play.Tick(136);
                 // The score starts 120 points below zero and gains one a frame.
                 Assert.Equal(80, play.Guy.Score);
                 Assert.Equal(60 * 42 - 200, play.Guy.CountDown);
