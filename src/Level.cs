@@ -573,71 +573,69 @@ namespace RenbeVan {
 					null, new Color(187, 187, 187) * 0.75f, 0.0f, 
 					new Vector2(0, 0), new Vector2(64, 64), SpriteEffects.None,
 					-0.1f);
-			
-				// The cloud shifts are stepped inside the water loop, so they advance once per
-				// column each frame, not once per frame.
-				if (!Control.isPaused) {
-					cloudShift0--;
-					if (cloudShift0 <= 0) {
-						cloudShift0 = Constants.ScreenWidth * 2;
-					}
-					// Cloud 1 steps on even cloud0 values and cloud 2 on even cloud1 values,
-					// giving progressively slower layers.
-					if (cloudShift0 % 2 == 0) {
-						cloudShift1--;
-					}
-					if (cloudShift1 <= 0) {
-						cloudShift1 = Constants.ScreenWidth * 2;
-					}
-					if (cloudShift1 % 2 == 0) {
-						cloudShift2--;
-					}
-					if (cloudShift2 <= 0) {
-						cloudShift2 = Constants.ScreenWidth * 3;
-					}
-				}
-				// Each cloud layer is drawn twice, one screen width apart, so the wrap never
-				// leaves a gap.
-				spriteBatch.Draw(cloud0, 
-				                 Camera.Position + 
-					             new Vector2(cloudShift0 / 2 -
-						                     Constants.ScreenHalfWidth, -100),
-					             null, Color.White, 0f, 
-					             Vector2.Zero, 1f, SpriteEffects.None, 0.4f);
-				spriteBatch.Draw(cloud0, 
-				                 Camera.Position + 
-					             new Vector2(cloudShift0 / 2 -
-						                     Constants.ScreenWidth - 
-						                     Constants.ScreenHalfWidth, -100),
-					             null, Color.White, 0f, Vector2.Zero, 
-					             1f, SpriteEffects.None, 0.4f);
-				spriteBatch.Draw(cloud1, 
-				                 Camera.Position +
-					             new Vector2(cloudShift1 / 2 - 
-						                     Constants.ScreenHalfWidth, -100),
-					             null, Color.White, 0f, 
-					             Vector2.Zero, 1f, SpriteEffects.None, 0.41f);
-				spriteBatch.Draw(cloud1, 
-				                 Camera.Position +
-					             new Vector2(cloudShift1 / 2 - 
-						                     Constants.ScreenWidth -
-						                     Constants.ScreenHalfWidth, -100),
-					             null, Color.White, 0f, 
-					             Vector2.Zero, 1f, SpriteEffects.None, 0.41f);
-				spriteBatch.Draw(cloud2, 
-				                 Camera.Position +
-					             new Vector2(cloudShift2 / 3 - 
-						                     Constants.ScreenHalfWidth, -100),
-					             null, Color.White, 0f, Vector2.Zero, 
-					             1f, SpriteEffects.None, 0.42f);
-				spriteBatch.Draw(cloud2, 
-				                 Camera.Position +
-					             new Vector2(cloudShift2 / 3 - 
-						                     Constants.ScreenWidth - 
-						                     Constants.ScreenHalfWidth, -100),
-					             null, Color.White, 0f, Vector2.Zero, 
-					             1f, SpriteEffects.None, 0.42f);
 			}
+			
+			if (!Control.isPaused) {
+				cloudShift0--;
+				if (cloudShift0 <= 0) {
+					cloudShift0 = Constants.ScreenWidth * 2;
+				}
+				// Cloud 1 steps on even cloud0 values and cloud 2 on even cloud1 values,
+				// giving progressively slower layers.
+				if (cloudShift0 % 2 == 0) {
+					cloudShift1--;
+				}
+				if (cloudShift1 <= 0) {
+					cloudShift1 = Constants.ScreenWidth * 2;
+				}
+				if (cloudShift1 % 2 == 0) {
+					cloudShift2--;
+				}
+				if (cloudShift2 <= 0) {
+					cloudShift2 = Constants.ScreenWidth * 3;
+				}
+			}
+			// Each cloud layer is drawn twice, one screen width apart, so the wrap never
+			// leaves a gap.
+			spriteBatch.Draw(cloud0, 
+			                 Camera.Position + 
+				             new Vector2(cloudShift0 / 2 -
+					                     Constants.ScreenHalfWidth, -100),
+				             null, Color.White, 0f, 
+				             Vector2.Zero, 1f, SpriteEffects.None, 0.4f);
+			spriteBatch.Draw(cloud0, 
+			                 Camera.Position + 
+				             new Vector2(cloudShift0 / 2 -
+					                     Constants.ScreenWidth - 
+					                     Constants.ScreenHalfWidth, -100),
+				             null, Color.White, 0f, Vector2.Zero, 
+				             1f, SpriteEffects.None, 0.4f);
+			spriteBatch.Draw(cloud1, 
+			                 Camera.Position +
+				             new Vector2(cloudShift1 / 2 - 
+					                     Constants.ScreenHalfWidth, -100),
+				             null, Color.White, 0f, 
+				             Vector2.Zero, 1f, SpriteEffects.None, 0.41f);
+			spriteBatch.Draw(cloud1, 
+			                 Camera.Position +
+				             new Vector2(cloudShift1 / 2 - 
+					                     Constants.ScreenWidth -
+					                     Constants.ScreenHalfWidth, -100),
+				             null, Color.White, 0f, 
+				             Vector2.Zero, 1f, SpriteEffects.None, 0.41f);
+			spriteBatch.Draw(cloud2, 
+			                 Camera.Position +
+				             new Vector2(cloudShift2 / 3 - 
+					                     Constants.ScreenHalfWidth, -100),
+				             null, Color.White, 0f, Vector2.Zero, 
+				             1f, SpriteEffects.None, 0.42f);
+			spriteBatch.Draw(cloud2, 
+			                 Camera.Position +
+				             new Vector2(cloudShift2 / 3 - 
+					                     Constants.ScreenWidth - 
+					                     Constants.ScreenHalfWidth, -100),
+				             null, Color.White, 0f, Vector2.Zero, 
+				             1f, SpriteEffects.None, 0.42f);
 			
 			// Backgrounds are drawn after the water and clouds in call order; their visible order
 			// is set by their depth values.

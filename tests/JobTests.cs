@@ -25,8 +25,11 @@ namespace RenbeVan.Tests
 
                 Animation water = Play.Field<Animation>(play.Level, "water");
                 int frame = water.ImageIndex;
+                int cloud = Play.Field<int>(play.Level, "cloudShift0");
                 play.Tick(10);
                 Assert.NotEqual(frame, water.ImageIndex);
+                // The nearest clouds step once a drawn frame.
+                Assert.Equal(cloud - 10, Play.Field<int>(play.Level, "cloudShift0"));
                 Assert.Equal(new Vector2(160, 156), play.Guy.Position);
 
                 SoundEffectInstance music = play.Get<SoundEffectInstance>("bgm");
