@@ -291,6 +291,7 @@ namespace RenbeVan
                     if (medalStrings[index].Timer <= 0)
                     {
                         medalStrings.RemoveAt(index);
+                        index--;
                     }
                 }
             }

@@ -499,13 +499,12 @@ namespace RenbeVan
             }
             animation[animationIndex].Update();
 
-            // RemoveAt without stepping the index back skips the next entry. A skipped expired
-            // label is caught on a later tick.
             for (int e = 0; e < chainStrings.Count; e++)
             {
                 if (chainStrings[e].Timer <= 0)
                 {
                     chainStrings.RemoveAt(e);
+                    e--;
                 }
             }
 

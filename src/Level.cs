@@ -281,11 +281,10 @@ namespace RenbeVan {
 				
 				// Removes unused blocks from RAM...
 				for (int i = 0; i < blocks.Count; i++) {
-					// Removing inside a forward loop skips the element that shifts into slot i. A
-					// missed block is caught on a later frame.
 					if (blocks[i].X + blocks[i].Width <
 						camera.Position.X - Constants.ScreenHalfWidth - 1) {
 						blocks.RemoveAt(i);
+						i--;
 					}
 				}
 
@@ -374,7 +373,7 @@ namespace RenbeVan {
 						       7, 
 						       new Vector2(-1.5f, 
 						                   Constants.Random.Next(0, 15) / 
-						                   10 - 1), 0.2f);
+						                   10.0f - 1), 0.2f);
 					HazardBallSmall.LoadContent(Content);
 					((HazardBall)(HazardBallSmall)).Gravity = 
 						Constants.Random.Next(10, 50) / 1000.0f;
@@ -392,9 +391,9 @@ namespace RenbeVan {
 							hazards[i].Position = jormungandr.Position;
 						}
 					}
-					// Removal inside a forward loop skips the next hazard's update for this frame.
 					if (!hazards[i].IsActive) {
 						hazards.RemoveAt(i);
+						i--;
 					}
 				}
 				
@@ -488,8 +487,8 @@ namespace RenbeVan {
 				// Remove backgrounds...
 				if (backgrounds[i].Position.X < camera.Position.X - 
 				    Constants.ScreenHalfWidth - 128) {
-					// The same forward-removal skip applies here as with blocks.
 					backgrounds.RemoveAt(i);
+					i--;
 				}
 			}
 			

@@ -81,15 +81,13 @@ namespace RenbeVan {
 						   	new Vector2((float)Math.Cos(angle * i),
 						    	       	-(float)Math.Sin(angle * i)) * 1, 
 						  	0.8f) {Texture = childTexture});
-					// This sits inside the loop, so the split sound can play up to four times in
-					// one frame.
-					float adjust = position.X - Camera.Position.X;
-					if (Math.Abs(adjust) <= 320) {
-						split.Play(1f, 0f, adjust / 320.0f);
-					}
 					// Deactivating marks this Splitter for removal by Level after this update; the
 					// base update still runs once more.
 					isActive = false;
+				}
+				float adjust = position.X - Camera.Position.X;
+				if (Math.Abs(adjust) <= 320) {
+					split.Play(1f, 0f, adjust / 320.0f);
 				}
 			}
 			
