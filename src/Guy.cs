@@ -150,7 +150,7 @@ namespace RenbeVan
             keys = Keyboard.GetState();
 
             acceleration = new Vector2(0, 0.1f);
-            float minSpeed = 2.0f;
+            float maxSpeed = 2.0f;
 
             float groundLevel = 0;
 
@@ -263,11 +263,10 @@ namespace RenbeVan
                         animation[animationIndex].ImageSpeed = 6 - (int)Math.Abs(velocity.X) * 2;
                     }
 
-                    // This caps horizontal speed at 2 even though the name says minimum.
-                    if (Math.Abs(velocity.X) > minSpeed)
+                    if (Math.Abs(velocity.X) > maxSpeed)
                     {
                         acceleration.X = 0;
-                        velocity.X = minSpeed * Math.Sign(velocity.X);
+                        velocity.X = maxSpeed * Math.Sign(velocity.X);
                     }
                 }
 
@@ -557,11 +556,11 @@ namespace RenbeVan
             SpriteFont Font,
             SpriteFont OutlineFont)
         {
-            Vector2 textPosition = new Vector2(
+            Vector2 drawPosition = new Vector2(
                 (int)Math.Floor(position.X),
                 (int)Math.Floor(position.Y));
 
-            animation[animationIndex].Draw(SpriteBatch, textPosition, Color.White, 0, 1, 0, isMirrored);
+            animation[animationIndex].Draw(SpriteBatch, drawPosition, Color.White, 0, 1, 0, isMirrored);
 
             for (int e = 0; e < chainStrings.Count; e++)
             {
