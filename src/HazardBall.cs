@@ -69,7 +69,7 @@ namespace RenbeVan {
 		/// Creates a new HazardBall object.
 		/// </summary>
 		/// <param name="Position">The initial position of this HazardBall.</param>
-		/// <param name="Radius">The diameter of this HazardBall.</param>
+		/// <param name="Radius">The radius of this HazardBall.</param>
 		/// <param name="Velocity">The velocity of this HazardBall.</param>
 		/// <param name="Hardness">A number that represents the hardness of this
 		/// HazardBall. If less than 0, this HazardBall will have infinite 
@@ -180,12 +180,12 @@ namespace RenbeVan {
 		public override void Draw(SpriteBatch SpriteBatch) {
 			// Positions are floored to whole pixels so the sprite does not shimmer between
 			// subpixels.
-			Vector2 position_d = new Vector2((int)Math.Floor(position.X),
-			                                 (int)Math.Floor(position.Y));
+			Vector2 drawPosition = new Vector2((int)Math.Floor(position.X),
+			                                   (int)Math.Floor(position.Y));
 
 			if (texture != null) {
 				// Drawn centred on the position, just in front of layer 0.
-				SpriteBatch.Draw(texture, position_d, null,
+				SpriteBatch.Draw(texture, drawPosition, null,
 				                 Color.White, 0,
 				                 new Vector2(texture.Width / 2,
 				            				texture.Height / 2),

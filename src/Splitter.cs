@@ -33,7 +33,7 @@ namespace RenbeVan {
 		/// Creates a new Splitter object.
 		/// </summary>
 		/// <param name="Position">The initial position of this Splitter.</param>
-		/// <param name="Radius">The diameter of this Splitter.</param>
+		/// <param name="Radius">The radius of this Splitter.</param>
 		/// <param name="Velocity">The velocity of this Splitter.</param>
 		/// <param name="Hardness">A number that represents the hardness of this
 		/// Splitter. If less than 0, this Splitter will have infinite 
@@ -106,11 +106,11 @@ namespace RenbeVan {
 				color= Color.Black;
 			}
 			
-			Vector2 position_d = new Vector2((int)Math.Floor(position.X),
-			                                 (int)Math.Floor(position.Y));
+			Vector2 drawPosition = new Vector2((int)Math.Floor(position.X),
+			                                   (int)Math.Floor(position.Y));
 			// Unlike the base class this draws without a texture null check, so LoadContent must
 			// run before the first Draw.
-			SpriteBatch.Draw(texture, position_d, null,
+			SpriteBatch.Draw(texture, drawPosition, null,
 			                 color, 0,
 			                 new Vector2(texture.Width / 2,
 			            				texture.Height / 2),
