@@ -59,21 +59,21 @@ namespace RenbeVan
 
         public void Draw(SpriteBatch SpriteBatch)
         {
-            SpriteEffects SpriteEffects = new SpriteEffects();
+            SpriteEffects effects = SpriteEffects.None;
 
             if (isMirrored == true)
-                SpriteEffects = SpriteEffects.FlipHorizontally;
+                effects = SpriteEffects.FlipHorizontally;
 
             // Math.Floor rounds toward negative infinity, so -0.5 becomes -1 rather than 0 and the
             // layer keeps snapping the same way on both sides of zero.
-            Vector2 Position = new Vector2((int)Math.Floor(position.X), (int)Math.Floor(position.Y));
+            Vector2 drawPosition = new Vector2((int)Math.Floor(position.X), (int)Math.Floor(position.Y));
 
             // An empty rectangle means the whole texture is drawn. SpriteBatch expects layer depth
             // between 0 and 1, so addDepth should stay within -0.4 to 0.6.
             if (rectangle == Rectangle.Empty)
-                SpriteBatch.Draw(texture, Position, null, Color.White, 0f, Vector2.Zero, 1f, SpriteEffects, 0.4f + addDepth + position.X * float.Epsilon);
+                SpriteBatch.Draw(texture, drawPosition, null, Color.White, 0f, Vector2.Zero, 1f, effects, 0.4f + addDepth + position.X * float.Epsilon);
             else
-                SpriteBatch.Draw(texture, Position, rectangle, Color.White, 0f, Vector2.Zero, 1f, SpriteEffects, 0.4f + addDepth);
+                SpriteBatch.Draw(texture, drawPosition, rectangle, Color.White, 0f, Vector2.Zero, 1f, effects, 0.4f + addDepth);
         }
     }
 }
