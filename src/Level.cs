@@ -51,7 +51,7 @@ namespace RenbeVan {
 		/// <summary>
 		/// A timer until the next Splitter spawns.
 		/// </summary>
-		private int timerSpawn = 1880;
+		private int timerSplitter = 1880;
 
 		/// <summary>
 		/// A timer until the next mini-HazardBall spawns.
@@ -253,10 +253,10 @@ namespace RenbeVan {
 		/// <param name="Position">The new position to place Jormungandr.</param>
 		public void SetJormungandr(Vector2 CameraPosition, Vector2 Position) {
 			// Normalize yields NaN if the camera and the position coincide.
-			Vector2 dirJor = Vector2.Normalize(CameraPosition - Position);
+			Vector2 direction = Vector2.Normalize(CameraPosition - Position);
 			// The serpent starts 64 pixels back from the point, moving toward the camera at 8
 			// pixels per frame.
-			jormungandr.Refresh(Position - dirJor * 64, dirJor * 8);
+			jormungandr.Refresh(Position - direction * 64, direction * 8);
 		}
 
 		/// <summary>
@@ -329,7 +329,7 @@ namespace RenbeVan {
 					// The timers only run after the game is started, but spawning below is checked
 					// every frame.
 					timerBall--;
-					timerSpawn--;
+					timerSplitter--;
 					timerSmall--;
 				}
 				if (timerBall <= 0) {
@@ -340,25 +340,25 @@ namespace RenbeVan {
 					} else {
 						timerBall = Constants.Random.Next(240, 320) / difficulty;
 					}
-					Hazard HazardBall = 
+					Hazard hazardBall = 
 						new HazardBall(
 						    new Vector2(camera.Position.X + 200, 
 						                Constants.Random.Next(80, 140)),
 						    9, new Vector2(-1f, 0), 0.5f);
-					HazardBall.LoadContent(Content);
-					hazards.Add(HazardBall);
+					hazardBall.LoadContent(Content);
+					hazards.Add(hazardBall);
 				}
-				if (timerSpawn <= 0) {
+				if (timerSplitter <= 0) {
 					// Splitters spawn far less often; at difficulty 1 the interval is 1280–2399
 					// frames.
-					timerSpawn = Constants.Random.Next(1280, 2400) / difficulty;
-					Hazard Splitter = 
+					timerSplitter = Constants.Random.Next(1280, 2400) / difficulty;
+					Hazard splitter = 
 						new Splitter(
 						    new Vector2(camera.Position.X + 200, 
 						                Constants.Random.Next(20, 80)),
 						    9, new Vector2(-0.5f, 0), 0.5f);
-					Splitter.LoadContent(Content);
-					hazards.Add(Splitter);
+					splitter.LoadContent(Content);
+					hazards.Add(splitter);
 				}
 				if (timerSmall <= 0) {
 					// The divisor grows with the square; at difficulty 4 it is 4 * 4 / 2 + 1 = 9,
@@ -366,7 +366,7 @@ namespace RenbeVan {
 					timerSmall = 
 						Constants.Random.Next(640, 3200) /
 						 (difficulty * difficulty / 2 + 1);
-					Hazard HazardBallSmall = 
+					HazardBall smallBall = 
 						new HazardBall(
 							new Vector2(camera.Position.X + 200, 
 						                Constants.Random.Next(80, 120)),
@@ -374,10 +374,10 @@ namespace RenbeVan {
 						       new Vector2(-1.5f, 
 						                   Constants.Random.Next(0, 15) / 
 						                   10.0f - 1), 0.2f);
-					HazardBallSmall.LoadContent(Content);
-					((HazardBall)(HazardBallSmall)).Gravity = 
+					smallBall.LoadContent(Content);
+					smallBall.Gravity = 
 						Constants.Random.Next(10, 50) / 1000.0f;
-					hazards.Add(HazardBallSmall);
+					hazards.Add(smallBall);
 				}
 				
 				for (int i = 0; i < hazards.Count; i++) {
@@ -551,8 +551,8 @@ namespace RenbeVan {
 			for (int i = -1; i < Constants.ScreenWidth / 64; i++) {
 				// Renders a type of background moving (or still)...
 				int pos = i * 64 + 64;
-				int newPos = (int)Camera.Position.X - Constants.ScreenHalfWidth;
-				int adjust = pos - newPos;
+				int viewLeft = (int)Camera.Position.X - Constants.ScreenHalfWidth;
+				int adjust = pos - viewLeft;
 				int wrap = 0;
 				// Columns behind the camera jump forward in 384-pixel steps so the water keeps
 				// covering the view as it scrolls.
