@@ -57,7 +57,7 @@ namespace RenbeVan
         /// </summary>
         string[] notes = new string[] { "YOU HAVE FAILED TO SLAY J@RMUNGANDR.", "PRESS THE 'X' BUTTON TO PERFORM A POWERDIVE.", "CHAIN TOGETHER JUMPS FOR A BONUS MULTIPLIER.", "STAY CLOSE TO THE LEFT TO AVOID PROJECTILES.", "CHAINING JUMPS WILL INCREASE YOUR TIME.", "DON'T LET THE TIMER GET TO ZERO.",
                                          "TRY TO GET THE TIMER AS HIGH AS POSSIBLE.", "JUMPING ON A PROJECTILE WILL BOUNCE YOU.", "PRESS SHIFT AND D TO DELETE YOUR SAVE FILE.", "SOME AWARDS ARE GIVEN FOR VARIOUS ACTIONS." ,"THERE ARE TWELVE AWARDS TO BE FOUND."};
-        int ran = 0;
+        int noteIndex = 0;
         bool isHighScore;
         /// <summary>
         /// Scroll offset of the award strip on the title screen, advanced once per Draw call rather
@@ -501,14 +501,14 @@ namespace RenbeVan
             {
                 // The tip is re-rolled each frame until the run ends, which freezes the one shown
                 // on the results screen.
-                ran = Constants.Random.Next(0, notes.Length);
+                noteIndex = Constants.Random.Next(0, notes.Length);
             }
             if (isFinished)
             {
                 if (wait <= 0)
                 {
                     string word = "GAME @VER";
-                    string note = notes[ran];
+                    string note = notes[noteIndex];
                     if (guy.HasWon)
                     {
                         note = "YOU HAVE DEFEATED THE VILE J@RMUNGANNDR!";
