@@ -26,7 +26,7 @@ namespace RenbeVan
             mapData = new List<Vector2>();
             position = Position;
             zoom = 4f;
-            rectangle = new Rectangle((int)position.X, (int)position.Y, 320, 160); // 320x160 "base" resolution to scale from
+            rectangle = new Rectangle((int)position.X, (int)position.Y, Constants.ScreenWidth, 160); // 320x160 "base" resolution to scale from
             isLocked = true;
             velocity = new Vector2(1, 0);
         }

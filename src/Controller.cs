@@ -165,20 +165,20 @@ namespace RenbeVan
                 {
                     // A press only counts once the previous panel has finished sliding. Presses
                     // mid-slide are ignored.
-                    if (instructionPosition == instructionIndex * 320)
+                    if (instructionPosition == instructionIndex * Constants.ScreenWidth)
                     {
                         instructionIndex++;
                     }
                 }
                 // Slides 8 units per frame toward the panel offset (index times 320). Since 320 is
                 // a multiple of 8 it lands exactly, and the else branch pins it there.
-                if (instructionPosition < instructionIndex * 320)
+                if (instructionPosition < instructionIndex * Constants.ScreenWidth)
                 {
                     instructionPosition += 8;
                 }
                 else
                 {
-                    instructionPosition = (instructionIndex * 320);
+                    instructionPosition = (instructionIndex * Constants.ScreenWidth);
                 }
                 // After the fourth panel, at offset 1280, the slide wraps back to the title view.
                 if (instructionIndex == 4 && instructionPosition == 1280)
@@ -339,7 +339,7 @@ namespace RenbeVan
             {
                 // Off screen means more than 160 units either side of the camera centre. 300
                 // frames is 5 seconds at XNA's default 60 updates per second.
-                if (guy.Position.X < camera.Position.X - 160 || guy.Position.X > camera.Position.X + 160)
+                if (guy.Position.X < camera.Position.X - Constants.ScreenHalfWidth || guy.Position.X > camera.Position.X + Constants.ScreenHalfWidth)
                 {
                     offScreenTimer++;
                     if (offScreenTimer > 300)
@@ -461,18 +461,18 @@ namespace RenbeVan
             {
                 // The title is drawn at scale 4, so its measured width is multiplied by 4 to
                 // centre it on x 160.
-                spriteBatch.DrawString(font, "J@RMUNDASH", new Vector2(160 - (font.MeasureString("J@RMUNDASH").X * 4) / 2, 16), new Color(200, 0, 0), 0, Vector2.Zero, 4, SpriteEffects.None, -0.5f);
-                spriteBatch.DrawString(font, "PRESS 'Z' TO PLAY", new Vector2(160 - font.MeasureString("PRESS 'Z' TO PLAY").X / 2, 16), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.5f);
+                spriteBatch.DrawString(font, "J@RMUNDASH", new Vector2(Constants.ScreenHalfWidth - (font.MeasureString("J@RMUNDASH").X * 4) / 2, 16), new Color(200, 0, 0), 0, Vector2.Zero, 4, SpriteEffects.None, -0.5f);
+                spriteBatch.DrawString(font, "PRESS 'Z' TO PLAY", new Vector2(Constants.ScreenHalfWidth - font.MeasureString("PRESS 'Z' TO PLAY").X / 2, 16), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.5f);
                 spriteBatch.DrawString(font, "HIGHSCORE: " + highScore.ToString(), new Vector2(192, 64), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.5f);
                 spriteBatch.DrawString(font, "BIGGEST CHAIN: " + highChain, new Vector2(192, 80), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.5f);
 
-                spriteBatch.Draw(instructions, new Vector2(320 - instructionPosition, 0), null, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, -0.6f);
-                spriteBatch.DrawString(font, "PRESS 'C' FOR INSTRUCTIONS", new Vector2(320 - font.MeasureString("PRESS 'C' FOR INSTRUCTIONS").X - 8, 184), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.65f);
+                spriteBatch.Draw(instructions, new Vector2(Constants.ScreenWidth - instructionPosition, 0), null, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, -0.6f);
+                spriteBatch.DrawString(font, "PRESS 'C' FOR INSTRUCTIONS", new Vector2(Constants.ScreenWidth - font.MeasureString("PRESS 'C' FOR INSTRUCTIONS").X - 8, 184), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.65f);
 
                 // The strip moves left one unit per frame. Twelve medals spaced 64 apart, starting
                 // at x 320, fit in 64*12+320 = 1088 frames, after which it wraps.
                 medalShift++;
-                if (medalShift > 64 * medals.Length + 320)
+                if (medalShift > 64 * medals.Length + Constants.ScreenWidth)
                 {
                     medalShift = 0;
                 }
@@ -482,16 +482,16 @@ namespace RenbeVan
                     {
                         // Medal i uses the 32x64 cell at x 32*i in the sheet. Unearned medals
                         // leave their gap in the strip.
-                        spriteBatch.Draw(medalTexture, new Vector2(320 + index * 64 - medalShift, 112), new Rectangle(32 * index, 0, 32, 64), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, -0.19f);
+                        spriteBatch.Draw(medalTexture, new Vector2(Constants.ScreenWidth + index * 64 - medalShift, 112), new Rectangle(32 * index, 0, 32, 64), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, -0.19f);
                     }
                 }
             }
             else if (!isFinished)
             {
-                spriteBatch.DrawString(font, "SCORE: " + guy.Score, new Vector2(camera.Position.X - 160 + 8, 8), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.5f);
+                spriteBatch.DrawString(font, "SCORE: " + guy.Score, new Vector2(camera.Position.X - Constants.ScreenHalfWidth + 8, 8), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.5f);
                 // CountDown is in frames. Rounding up means 1 to 60 frames shows as 1, and 0 shows
                 // as 0.
-                spriteBatch.DrawString(font, "TIME: " + (int)Math.Ceiling(guy.CountDown / 60f), new Vector2(camera.Position.X - 160 + 8, 18), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.5f);
+                spriteBatch.DrawString(font, "TIME: " + (int)Math.Ceiling(guy.CountDown / 60f), new Vector2(camera.Position.X - Constants.ScreenHalfWidth + 8, 18), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.5f);
             }
             if (isPaused)
             {
@@ -515,8 +515,8 @@ namespace RenbeVan
                     }
                     spriteBatch.DrawString(font, word, new Vector2(camera.Position.X - font.MeasureString(word).X * 4 / 2, 16), new Color(200, 0, 0), 0, Vector2.Zero, 4, SpriteEffects.None, -0.5f);
                     spriteBatch.DrawString(font, note, new Vector2(camera.Position.X - font.MeasureString(note).X / 2, 64), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.5f);
-                    spriteBatch.DrawString(font, "SCORE: " + guy.Score, new Vector2(camera.Position.X - 160 + 64, 80), new Color(200, 0, 0), 0, Vector2.Zero, 2, SpriteEffects.None, -0.5f);
-                    spriteBatch.DrawString(font, "HIGHEST CHAIN: " + guy.HighestChain, new Vector2(camera.Position.X - 160 + 64, 96), new Color(200, 0, 0), 0, Vector2.Zero, 2, SpriteEffects.None, -0.5f);
+                    spriteBatch.DrawString(font, "SCORE: " + guy.Score, new Vector2(camera.Position.X - Constants.ScreenHalfWidth + 64, 80), new Color(200, 0, 0), 0, Vector2.Zero, 2, SpriteEffects.None, -0.5f);
+                    spriteBatch.DrawString(font, "HIGHEST CHAIN: " + guy.HighestChain, new Vector2(camera.Position.X - Constants.ScreenHalfWidth + 64, 96), new Color(200, 0, 0), 0, Vector2.Zero, 2, SpriteEffects.None, -0.5f);
                     spriteBatch.DrawString(font, "PRESS 'Z' TO TRY AGAIN.", new Vector2(camera.Position.X - font.MeasureString("PRESS 'Z' TO TRY AGAIN.").X / 2, 128), new Color(200, 0, 0), 0, Vector2.Zero, 1, SpriteEffects.None, -0.5f);
                     if (isHighScore)
                     {
